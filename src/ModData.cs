@@ -285,12 +285,12 @@ namespace A588
 
         internal static int LoadFreqRange()
         {
-            // Always reports range 0 and does not read the buffer, whatever SaveFreqRange chose.
-            return 0;
+            return dataBuffer[addrFreqRange];
         }
 
         internal static void SaveFreqRange(int freqIndex)
         {
+            dataBuffer[addrFreqRange] = (byte)freqIndex;
             Common.freqRange = Common.freqRanges[freqIndex];
         }
 
@@ -402,8 +402,7 @@ namespace A588
                 dataBuffer[addr + i] = data[i];
             }
 
-            // FreqToData returns only two 0xFF bytes if parsing fails, so the last two transmit
-            // bytes keep their old content.
+            // FreqToData returns four 0xFF bytes if parsing fails, such as for an empty TxFreq.
             data = FreqToData(ch.TxFreq);
             for (int i = 0; i < data.Length; i++)
             {
@@ -475,9 +474,10 @@ namespace A588
 
             byte sh;
             // The two bits record the offset direction: 2 when transmit is above receive, 1 when
-            // below, 0 when equal. double.Parse throws on an empty TxFreq, after the other fields
-            // have already been written.
-            if (double.Parse(ch.RxFreq) < double.Parse(ch.TxFreq))
+            // below, 0 when equal or when there is no transmit frequency.
+            if (string.IsNullOrEmpty(ch.TxFreq))
+                sh = 0;
+            else if (double.Parse(ch.RxFreq) < double.Parse(ch.TxFreq))
                 sh = 2;
             else if (double.Parse(ch.RxFreq) > double.Parse(ch.TxFreq))
                 sh = 1;
@@ -500,19 +500,20 @@ namespace A588
             // channel record; channel 2's name is at 16 + 20 = 36.
             int addr = addrChName + index * 10;
             byte[] bs = new byte[10];
+            int length = 0;
             for (int i = 0; i < 0x0A; i++)
             {
-                // 0xFF ends the name; the remaining bytes stay 0, so the returned string can
-                // contain trailing NUL characters.
+                // 0xFF ends the name.
                 if (dataBuffer[addr + i] == 0xFF)
                 {
                     break;
                 }
                 bs[i] = dataBuffer[addr + i];
+                length++;
             }
             // Uses the system ANSI code page, so a name written on a machine with a different code
             // page can decode differently.
-            return Encoding.Default.GetString(bs);
+            return Encoding.Default.GetString(bs, 0, length);
         }
 
         /// <summary>
@@ -578,7 +579,7 @@ namespace A588
         /// <returns></returns>
         private static byte[] FreqToData(string text)
         {
-            byte[] data = new byte[] { 0xFF, 0xFF };
+            byte[] data = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF };
             try
             {
                 // Reverses FreqFromData; for example "146.525" becomes 14652500 in four BCD bytes.

@@ -52,6 +52,7 @@ namespace A588.Tests
             ModData.dataBuffer[0] = 0;
             ModData.Init();
             Assert.Equal(0xFF, ModData.dataBuffer[0]);
+            Assert.Equal(1, ModData.LoadFreqRange());
             Assert.Equal(0xEF, ModData.dataBuffer[ModData.addrModel + 10]);
             Assert.Equal(0x38, ModData.dataBuffer[ModData.addrModel + 11]);
             Assert.Same(Common.freqRanges[1], Common.freqRange);
@@ -80,6 +81,7 @@ namespace A588.Tests
             ModData.SaveVoxLevel(7);
             ModData.SaveVoxDelay(2);
             ModData.SaveKeyLock(1);
+            ModData.SaveFreqRange(0);
 
             Assert.Equal(5, ModData.LoadSQL());
             Assert.Equal(1, ModData.LoadTOT());
@@ -121,9 +123,11 @@ namespace A588.Tests
             Assert.Equal(saved.Bcl, loaded.Bcl);
             Assert.Equal(saved.Scan, loaded.Scan);
             Assert.Equal(saved.Wide, loaded.Wide);
-            Assert.Equal(saved.ChName, loaded.ChName.TrimEnd('\0'));
-            // Transmit above receive: offset direction 2.
+            Assert.Equal(saved.ChName, loaded.ChName);
+            // Transmit above receive: offset direction 2; power and option store item 1 as 2.
             Assert.Equal(2, KuFunction.GetBit(ModData.dataBuffer[ChAddr(3) + 13], 6, 2));
+            Assert.Equal(2, KuFunction.GetBit(ModData.dataBuffer[ChAddr(3) + 12], 0, 2));
+            Assert.Equal(2, KuFunction.GetBit(ModData.dataBuffer[ChAddr(3) + 12], 2, 2));
         }
 
         [Fact]
@@ -132,7 +136,7 @@ namespace A588.Tests
             ModData.SaveChName(2, "CALL");
             Assert.Equal((byte)'C', ModData.dataBuffer[16 + 20]);
             Assert.Equal(0xFF, ModData.dataBuffer[16 + 24]);
-            Assert.Equal("CALL", ModData.LoadChName(2).TrimEnd('\0'));
+            Assert.Equal("CALL", ModData.LoadChName(2));
         }
 
         #endregion
@@ -203,15 +207,6 @@ namespace A588.Tests
         }
 
         [Fact]
-        public void PowerAndOption_StoreSecondItemAsTwo()
-        {
-            ModData.SaveCH(0, FullChannel());
-            byte flags = ModData.dataBuffer[ChAddr(0) + 12];
-            Assert.Equal(2, KuFunction.GetBit(flags, 0, 2));
-            Assert.Equal(2, KuFunction.GetBit(flags, 2, 2));
-        }
-
-        [Fact]
         public void Channel_WithFieldPastItsItemListLoadsCleared()
         {
             ModData.SaveCH(0, FullChannel());
@@ -237,12 +232,29 @@ namespace A588.Tests
         }
 
         [Fact]
+        public void ReceiveOnlyChannel_SavesBlankTxAndItsName()
+        {
+            ModData.SaveCH(5, FullChannel());
+            MemoryChannel ch = new MemoryChannel();
+            ch.RxFreq = "162.55000";
+            ch.ChName = "WX1";
+            ModData.SaveCH(5, ch);
+
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }, Image(ChAddr(5) + 4, 4));
+            Assert.Equal(0, KuFunction.GetBit(ModData.dataBuffer[ChAddr(5) + 13], 6, 2));
+            MemoryChannel loaded = ModData.LoadCH(5);
+            Assert.Equal("162.55000", loaded.RxFreq);
+            Assert.Equal("", loaded.TxFreq);
+            Assert.Equal("WX1", loaded.ChName);
+        }
+
+        [Fact]
         public void ChannelName_IsCutAtTenBytes()
         {
             ModData.SaveChName(1, "NEXT");
             ModData.SaveChName(0, "ABCDEFGHIJKL");
             Assert.Equal("ABCDEFGHIJ", ModData.LoadChName(0));
-            Assert.Equal("NEXT", ModData.LoadChName(1).TrimEnd('\0'));
+            Assert.Equal("NEXT", ModData.LoadChName(1));
         }
 
         #endregion
