@@ -128,8 +128,7 @@ namespace A588
 
         internal static int LoadSideKey()
         {
-            int v = KuFunction.GetBit(dataBuffer[addrModel + 26], 0, 3);
-            return v;
+            return KuFunction.GetBit(dataBuffer[addrModel + 26], 0, 3);
         }
 
         internal static void SaveSideKey(int v)
@@ -511,8 +510,7 @@ namespace A588
                 bs[i] = dataBuffer[addr + i];
                 length++;
             }
-            // Uses the system ANSI code page, so a name written on a machine with a different code
-            // page can decode differently.
+            // Encoding.Default is UTF-8 on .NET, the same encoding SaveChName writes with.
             return Encoding.Default.GetString(bs, 0, length);
         }
 
